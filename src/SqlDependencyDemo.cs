@@ -8,7 +8,7 @@ namespace Dependency
 		[STAThread]
 		private static void Main(string[] args)
 		{
-			SqlConnection cnn = new SqlConnection("server=.;integrated security=sspi;database=AdventureWorks");
+			using SqlConnection cnn = new SqlConnection("server=.;integrated security=sspi;database=AdventureWorks");
 			SqlCommand cmd = new SqlCommand("Select job_id, job_desc from dbo.newjobs", cnn);
 
 			try
@@ -24,7 +24,7 @@ namespace Dependency
 
 				cnn.Open();
 				Console.WriteLine("before executereader");
-				SqlDataReader dr = cmd.ExecuteReader();
+				using SqlDataReader dr = cmd.ExecuteReader();
 
 				while (dr.Read())
 				{
